@@ -34,6 +34,11 @@ namespace LiveWriterBackupWPF
         /// </summary>
         string _tempFolder = string.Format("{0}SJL\\", System.IO.Path.GetTempPath());
 
+        internal string TempFolder
+        {
+            get { return _tempFolder; }
+        }
+
         private WLBSettings defaultsettings = null;
 
         public frmMain()
