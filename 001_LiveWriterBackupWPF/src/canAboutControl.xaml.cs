@@ -6,6 +6,7 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using System.Diagnostics;
+using System.IO;
 
 namespace LiveWriterBackupWPF
 {
@@ -65,9 +66,9 @@ namespace LiveWriterBackupWPF
 
         private void linklabelShowLogFile_Click(object sender, RoutedEventArgs e)
         {
-            // Opens the folder in the shell; if it does not exist yet, Process.Start throws and
-            // nothing here catches it.
+            // Opens the folder in the shell, creating it first when nothing was logged or saved yet.
             string path = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\Windows Live Writer Backup";
+            Directory.CreateDirectory(path);
             Process.Start(path);
         }
     }

@@ -234,8 +234,7 @@ namespace LiveWriterBackupWPF
 
         /// <summary>
         /// The casts from bool? assume the checkboxes are never three-state; a null IsChecked would
-        /// throw here. AutoUpdate is not copied, so settings saved from here use the WLBSettings
-        /// default for it.
+        /// throw here.
         /// </summary>
         private WLBSettings GetSettings()
         {
@@ -247,6 +246,7 @@ namespace LiveWriterBackupWPF
                 Plugins = (bool)chbxAllPlugins.IsChecked,
                 RecentPosts = (bool)chbxRecentPosts.IsChecked,
                 Settings = (bool)chbxBlogs.IsChecked,
+                AutoUpdate = (bool)chbxAutoUpdate.IsChecked,
             };
 
             return settings;
@@ -404,8 +404,8 @@ namespace LiveWriterBackupWPF
 
         private void chbxAutoUpdate_Click(object sender, RoutedEventArgs e)
         {
-            // Only the in-memory defaults change here; the choice persists only if saved
-            // elsewhere.
+            // Only the in-memory defaults change here; "Save as default" keeps the choice, since
+            // GetSettings copies this checkbox too.
             defaultsettings.AutoUpdate = (bool)chbxAutoUpdate.IsChecked;
         }
     }
