@@ -35,6 +35,7 @@ namespace Tests
         public void ConfiguredBlogsReadsEachBlogSubkey()
         {
             Registry.CurrentUser.DeleteSubKeyTree(@"Software\Microsoft\Windows Live\Writer", false);
+            Assert.Empty(WriterUtils.ConfiguredBlogs());
             foreach (string id in new string[] { "one", "two" })
             {
                 using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\Windows Live\Writer\Weblogs\" + id))

@@ -81,11 +81,11 @@ namespace LiveWriterBackupWPF
         /// </summary>
         void _checkUpdates_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            object[] result = e.Result as object[];
+            // If DoWork threw, e.Result cannot be read, so the error is logged and no result used.
+            if (e.Error != null) WLBDebug.WriteToFile(e.Error.ToString());
+            object[] result = e.Error == null ? e.Result as object[] : null;
 
-            // If DoWork threw, e.Result cannot be read and this cast fails, so errors from the
-            // update check surface here.
-            if ((bool)result[0])
+            if (result != null && (bool)result[0])
             {
                 string url = result[1].ToString();
                 DialogResult res = System.Windows.Forms.MessageBox.Show("There is a newer version available, would you like to download the installer?",
@@ -122,7 +122,7 @@ namespace LiveWriterBackupWPF
         }
 
         /// <summary>
-        /// A pending restart closes the window at once, but the steps below still run in this call.
+        /// A pending restart closes the window at once and skips the steps below.
         /// </summary>
         private void frmMain_Loaded(object sender, RoutedEventArgs e)
         {
@@ -132,6 +132,7 @@ namespace LiveWriterBackupWPF
                 if (restart)
                 {
                     Close();
+                    return;
                 }
             }
             // A file name passed at startup triggers a restore without the open dialog; a name
@@ -149,15 +150,14 @@ namespace LiveWriterBackupWPF
                     _fileName = "";
                 }
             }
-            else
+            // Automatic update checks are skipped when a passed file is restored at startup, so the
+            // restore prompt is not joined by an update prompt.
+            if (defaultsettings.AutoUpdate && !_autoLoadedFile)
             {
-                // Automatic update checks are skipped when a file was passed at startup, so the
-                // restore prompt is not joined by an update prompt.
-                if (defaultsettings.AutoUpdate && !_autoLoadedFile)
-                {
-                    linklabelCheckForUpdates_Click(this, null);
-                }
+                linklabelCheckForUpdates_Click(this, null);
             }
+            // Later clicks on Restore open the dialog again.
+            _autoLoadedFile = false;
             // Created after the restore call above, which deletes this folder first, so the folder
             // exists once startup finishes.
             if(!Directory.Exists(_tempFolder))

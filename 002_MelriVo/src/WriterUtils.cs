@@ -33,6 +33,7 @@ namespace MelriVo
         {
             List<Blog> configBlogs = new List<Blog>();
             RegistryKey blogsKey = Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Windows Live\\Writer\\Weblogs", false);
+            if (blogsKey == null) return configBlogs.ToArray();
             foreach (string subkeyName in blogsKey.GetSubKeyNames())
             {
                 RegistryKey individualBlog = blogsKey.OpenSubKey(subkeyName, false);
@@ -42,11 +43,13 @@ namespace MelriVo
                 string blogID = individualBlog.GetValue("BlogId").ToString();
                 string homepageUrl = individualBlog.GetValue("HomepageUrl").ToString();
                 string serviceName = individualBlog.GetValue("ServiceName").ToString();
+                individualBlog.Close();
                 // The registry subkey name becomes the Blog's ID, separate from the stored BlogId
                 // value.
                 Blog newBlog = new Blog(subkeyName, blogName, blogID, homepageUrl, serviceName);
                 configBlogs.Add(newBlog);
             }
+            blogsKey.Close();
 
             return configBlogs.ToArray();
         }
