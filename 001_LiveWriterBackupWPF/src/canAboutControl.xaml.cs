@@ -40,8 +40,8 @@ namespace LiveWriterBackupWPF
         {
             // The HideAbout storyboard belongs to the main window's resources, not this control's,
             // so it is looked up through MainForm.
-            Storyboard sbBackUp = (Storyboard)MainForm.Resources["HideAbout"];
-            sbBackUp.Begin();
+            Storyboard sbHideAbout = (Storyboard)MainForm.Resources["HideAbout"];
+            sbHideAbout.Begin();
         }
 
         private void imgDonate_MouseUp(object sender, MouseButtonEventArgs e)
