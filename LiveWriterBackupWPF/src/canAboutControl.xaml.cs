@@ -67,9 +67,8 @@ namespace LiveWriterBackupWPF
         private void linklabelShowLogFile_Click(object sender, RoutedEventArgs e)
         {
             // Opens the folder in the shell, creating it first when nothing was logged or saved yet.
-            string path = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\Windows Live Writer Backup";
-            Directory.CreateDirectory(path);
-            Process.Start(path);
+            Directory.CreateDirectory(WLMisc.DataFolder);
+            Process.Start(WLMisc.DataFolder);
         }
     }
 }
